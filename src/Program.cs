@@ -61,11 +61,12 @@ namespace irdbgz
                 }
                 catch (Exception ex)
                 {
-                    // Errors during compression or decompression are only printed; the exit code
-                    // stays 0, unlike the argument and missing-file checks.
+                    // Errors during compression or decompression are printed and set exit code -1,
+                    // like the argument and missing-file checks.
                     Console.WriteLine("Error trying to compress file " + sourceFileName);
                     Console.WriteLine(ex.Message);
                     Console.WriteLine(ex.StackTrace);
+                    System.Environment.ExitCode = -1;
                 }
             }
             #endregion compress
@@ -88,6 +89,13 @@ namespace irdbgz
                     System.Environment.ExitCode = -1;
                     return;
                 }
+                // Only a .gz file (in any case) is restored, so no sibling or the input itself is overwritten.
+                if (String.Compare(Path.GetExtension(sourceFileName), ".gz", true) != 0)
+                {
+                    Console.WriteLine("Cannot decompress a file that is not .gz");
+                    System.Environment.ExitCode = -1;
+                    return;
+                }
                 try
                 {
                     FileInfo inputFileInfo = new FileInfo(sourceFileName);
@@ -95,9 +103,8 @@ namespace irdbgz
                     using (FileStream originalFileStream = inputFileInfo.OpenRead())
                     {
                         string currentFileName = inputFileInfo.FullName;
-                        // Strips only the last extension, so "northwind.irdb.gz" restores to
-                        // "northwind.irdb" beside it. With no extension the name is unchanged and
-                        // File.Create would truncate the input file while it is open for reading.
+                        // Strips the .gz extension, so "northwind.irdb.gz" restores to
+                        // "northwind.irdb" beside it.
                         string newFileName = currentFileName.Remove(currentFileName.Length - inputFileInfo.Extension.Length);
 
                         // Any existing file with the restored name is overwritten.
@@ -119,6 +126,7 @@ namespace irdbgz
                 {
                     Console.WriteLine(ex.Message);
                     Console.WriteLine(ex.StackTrace);
+                    System.Environment.ExitCode = -1;
                 }
             }
             #endregion decompress

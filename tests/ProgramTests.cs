@@ -72,8 +72,14 @@ namespace irdbgz.Tests
             string missing = Path.Combine(folder, "missing.gz");
             Assert.Equal(($"File {missing} does not exist.\n", -1), Run("-decompress", missing));
 
+            string notGz = Path.Combine(folder, "plain.txt"), sibling = Path.Combine(folder, "plain");
+            File.WriteAllText(notGz, "x");
+            File.WriteAllText(sibling, "keep");
+            Assert.Equal(("Cannot decompress a file that is not .gz\n", -1), Run("-decompress", notGz));
+            Assert.Equal("keep", File.ReadAllText(sibling));
+
             var (output, exitCode) = Run("-decompress", notGzip);
-            Assert.Equal(0, exitCode);
+            Assert.Equal(-1, exitCode);
             Assert.DoesNotContain("Decompressed", output);
             Assert.NotEmpty(output);
         }
